@@ -1,0 +1,7 @@
+namespace quasazo.Services
+{
+  public class AccessLedgerWithSupportAccRq : RequestBase
+  {
+
+  }
+}

@@ -1,0 +1,6 @@
+namespace quasazo.Services
+{
+  public class AccessRCControlPanelRs : ResponseBase
+  {
+  }
+}
