@@ -156,17 +156,10 @@ namespace quasazo
       stdin.Read(bytes, 0, 4);
       length = System.BitConverter.ToInt32(bytes, 0);
       sb.AppendLine($"OpenStandardStreamIn length = {length}");
-      char[] chars = new char[length];
+      byte[] message = new byte[length];
+      stdin.ReadExactly(message, 0, length);
 
-      using (StreamReader sr = new StreamReader(stdin))
-      {
-        while (sr.Peek() >= 0)
-        {
-          sr.Read(chars, 0, chars.Length);
-        }
-      }
-
-      string input = new string(chars);
+      string input = Encoding.UTF8.GetString(message);
       sb.AppendLine("OpenStandardStreamIn END");
 
       return input;
