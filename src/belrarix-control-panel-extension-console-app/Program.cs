@@ -75,33 +75,28 @@ namespace quasazo
       sb.AppendLine("Processing request...");
       sb.AppendLine($"Action: {request.Action}");
 
-      RequestBase rq;
       ResponseBase response;
 
       switch (request.Action)
       {
         case ExtensionConfig.Action_AccessLedgerSupport:
 
-          rq = Deserializer.Deserialize<AccessLedgerWithSupportAccRq>(request.Data);
-          response = new AccessLedgerWithSupportAccService().Run((AccessLedgerWithSupportAccRq)rq);
+          response = new AccessLedgerWithSupportAccService().Run(Deserializer.Deserialize<AccessLedgerWithSupportAccRq>(request.Data));
 
           break;
         case ExtensionConfig.Action_AccessLedgerAdmin:
 
-          rq = Deserializer.Deserialize<AccessLedgerWithAdminAccRq>(request.Data);
-          response = new AccessLedgerWithAdminAccService().Run((AccessLedgerWithAdminAccRq)rq);
+          response = new AccessLedgerWithAdminAccService().Run(Deserializer.Deserialize<AccessLedgerWithAdminAccRq>(request.Data));
 
           break;
         case ExtensionConfig.Action_RetrieveLedgerAdmin:
 
-          rq = Deserializer.Deserialize<RetrieveLedgerWithAdminAccRq>(request.Data);
-          response = new RetrieveLedgerWithAdminAccService().Run((RetrieveLedgerWithAdminAccRq)rq);
+          response = new RetrieveLedgerWithAdminAccService().Run(Deserializer.Deserialize<RetrieveLedgerWithAdminAccRq>(request.Data));
 
           break;
         case ExtensionConfig.Action_AccessLedgerAuth:
 
-          rq = Deserializer.Deserialize<AccessLedgerAuthRq>(request.Data);
-          response = new AccessLedgerAuthService().Run((AccessLedgerAuthRq)rq);
+          response = new AccessLedgerAuthService().Run(Deserializer.Deserialize<AccessLedgerAuthRq>(request.Data));
 
           break;
         case ExtensionConfig.Action_AccessRCControlPanel:
