@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System;
-using System.Text;
 
 namespace quasazo
 {
@@ -11,15 +10,12 @@ namespace quasazo
       try
       {
         string serializedObj = JsonConvert.SerializeObject(o);
-        T deserializedObj = JsonConvert.DeserializeObject<T>(serializedObj);
-        return deserializedObj;
+        return JsonConvert.DeserializeObject<T>(serializedObj);
       }
       catch (Exception ex)
       {
         throw new Exception("Unable to deserialize data. Error: " + ex.Message);
       }
     }
-
-    private static StringBuilder sb = new StringBuilder();
   }
 }

@@ -55,7 +55,7 @@ namespace quasazo.Services
         }
       }
 
-      var rs = new RetrieveLedgerWithAdminAccRs()
+      return new RetrieveLedgerWithAdminAccRs()
       {
         Username = dbLogin.UserName,
         Password = dbLogin.Password,
@@ -63,8 +63,6 @@ namespace quasazo.Services
         Status = "OK",
         Message = "Retrieved login data successfully!"
       };
-
-      return rs;
     }
   }
 }

@@ -12,7 +12,6 @@ namespace quasazo.Services
     private readonly string LogMessagePrefix = "ServiceLog: ";
     public Response Run(Request rq)
     {
-      string serviceName = GetType().FullName;
       var sw = Stopwatch.StartNew();
       try
       {
